@@ -146,12 +146,9 @@ namespace BootLoader.ViewModel
                     {
                         selectedPortDisplay = value;
                         this.OnPropertyChanged("SelectedPortDisplay");
-                        // isInterfaceSettedCorrectly is set true on a good check and never set
-                        // back to false here, so a later failed check leaves the page valid.
-                        if (checkConnection())
-                        {
-                            isInterfaceSettedCorrectly = true;
-                        }
+                        // isInterfaceSettedCorrectly follows each check, so a failed check leaves the
+                        // page invalid.
+                        isInterfaceSettedCorrectly = checkConnection();
                     }
             }
         }

@@ -1,0 +1,9 @@
+namespace BootLoader.IO
+{
+    public enum DriveModeEnum
+    {
+        APP,
+        BOOT,
+        UNKNOWN
+    }
+}
