@@ -7,8 +7,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows;
 using System.Windows.Input;
-
-using xFile = System.IO.File;
 using System.Windows.Forms;
 
 namespace BootLoader.ViewModel

@@ -3,7 +3,6 @@ using Microsoft.Win32;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
-using UIResources = BootLoader.Resources.UIStrings;
 namespace BootLoader.ViewModel
 {
     /// <summary>
