@@ -57,10 +57,13 @@ namespace BootLoader.UploadBootFile
         }
 
         /// <summary>
-        /// Sends one command; on ERR or no answer it reports which step failed and gives null.
+        /// Sends one command; on ERR or no answer it reports which step failed and gives null. Once the
+        /// upload is cancelled it sends nothing more and gives null.
         /// </summary>
         private string Send(string command, string step, int percent)
         {
+            if (CancellationPending)
+                return null;
             string answer = connectionManager.Send(command);
             if (answer == null || answer == "ERR")
             {

@@ -38,6 +38,11 @@ namespace BootLoader.ViewModel
                 // before attachment is not seen by this page.
                 upBF.ProgressChanged += new ProgressChangedEventHandler(upBF_ProgressChanged);
             }
+            else if (this.upBF != null)
+            {
+                this.upBF.ProgressChanged -= new ProgressChangedEventHandler(upBF_ProgressChanged);
+                this.upBF.CancelAsync();
+            }
         }
 
         void upBF_ProgressChanged(object sender, ProgressChangedEventArgs e)

@@ -1,6 +1,7 @@
 using BootLoader.Resources;
 using BootLoader.Stubs;
 using BootLoader.UploadBootFile;
+using BootLoader.ViewModel;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -82,6 +83,29 @@ namespace BootLoader.Tests
             Upload(":0400000001020304F2\n:0400040001020304F3\n:00000001FF\n", false, false, false);
             Assert.Equal(string.Format(UIStrings.msgDriveError, string.Format(UIStrings.msgLine, 2), "ERR"), messages.Last());
             Assert.DoesNotContain(string.Empty, messages);
+        }
+
+        [Fact]
+        public void LeavingPage4StopsItsUploadSoOnlyTheNewOneRuns()
+        {
+            BootLoaderViewModel wizard = new BootLoaderViewModel();
+            wizard.connectionManager.Port = "COM3";
+            step3ViewModel page3 = new step3ViewModel(new step2ViewModel(new step1ViewModel(wizard)));
+            step4ViewModel page4 = new step4ViewModel(page3);
+            page3.FilePath = Path.GetTempFileName();
+            File.WriteAllText(page3.FilePath, ":0400000001020304F2\n:0400040001020304F3\n");
+            page3.EraseParameters = true;
+            SynchronizationContext.SetSynchronizationContext(new InlineContext());
+            // The drive answers nobody until both pages have been entered.
+            lock (Drive.Attached)
+            {
+                page4.IsCurrentPage = true;
+                page4.IsCurrentPage = false;
+                page3.EraseParameters = false;
+                page4.IsCurrentPage = true;
+            }
+            Assert.True(SpinWait.SpinUntil(() => page4.LblInfo == string.Format(UIStrings.msgDriveError, string.Format(UIStrings.msgLine, 2), "ERR"), 5000));
+            Assert.False(SpinWait.SpinUntil(() => !drive.HasParameters, 1000));
         }
     }
 }
