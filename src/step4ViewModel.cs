@@ -28,6 +28,7 @@ namespace BootLoader.ViewModel
         {
             if (IsCurrentPage)
             {
+                this.FinishedJob = false;
                 // A new UploadBF is built each time the page is entered, using the options from
                 // step 3, the shared connection manager, and a fixed 115200 baud.
                 this.upBF = new UploadBF(115200, FilePath, EraseParameters, CalcChecksumOnly, Is422Mode, this.connectionManager);
