@@ -96,7 +96,7 @@ namespace BootLoader.Tests
             File.WriteAllText(page3.FilePath, ":0400000001020304F2\n:0400040001020304F3\n");
             page3.EraseParameters = true;
             SynchronizationContext.SetSynchronizationContext(new InlineContext());
-            // The drive answers nobody until both pages have been entered.
+            // The drive answers nobody until page 4 has been entered twice.
             lock (Drive.Attached)
             {
                 page4.IsCurrentPage = true;
